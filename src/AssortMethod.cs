@@ -6,7 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Web.Security;
 using ZALRIZA.Windows.SellTicket.Model;
-using ICCEmbedded.SharpZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using System.ComponentModel;
 
 namespace ZALRIZA.Windows.SellTicket.Common
