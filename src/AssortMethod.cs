@@ -110,7 +110,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
         {
             try
             {
-                _uRl = "https://updates.example/uplodefiles/winform/";
+                _uRl = System.Configuration.ConfigurationManager.AppSettings["UpdateUrl"] ?? "https://updates.example/uplodefiles/winform/";
                 string[] tmpsArr = new string[] { "PC_Update.zip" };
                 if (tmpsArr.Length > 0)
                 {
