@@ -58,6 +58,7 @@ namespace ZALRIZA.Windows.SellTicket.Tests
         {
             process.Kill();
             process.WaitForExit();
+            Directory.Delete(Folder, true);
         }
     }
 }
