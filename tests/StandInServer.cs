@@ -58,7 +58,6 @@ namespace ZALRIZA.Windows.SellTicket.Tests
         {
             process.Kill();
             process.WaitForExit();
-            Directory.Delete(Folder, true);
         }
     }
 }
