@@ -42,7 +42,11 @@ namespace ZALRIZA.Windows.SellTicket.Tests
 
         public string Log
         {
-            get { return File.Exists(Path.Combine(Folder, "setapperror.log")) ? File.ReadAllText(Path.Combine(Folder, "setapperror.log")) : ""; }
+            get
+            {
+                string log = Path.Combine(Folder, "setapperror.log");
+                return File.Exists(log) ? File.ReadAllText(log) : "";
+            }
         }
 
         public static int FreePort()
