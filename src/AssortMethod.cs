@@ -215,9 +215,9 @@ namespace ZALRIZA.Windows.SellTicket.Common
                 FastZip fz = new FastZip(new FastZipEvents());
                 fz.ExtractZip(zipFilePath, targetDir, "");
             }
-            catch (Exception error)
+            catch (Exception)
             {
-                AddErrorLog(error.Message);
+                throw;
             }
         }
 
@@ -247,6 +247,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
                     }
                     catch
                     {
+                        throw;
                     }
                 }
                 foreach (DirectoryInfo dir in Directoryinfo)
@@ -254,9 +255,9 @@ namespace ZALRIZA.Windows.SellTicket.Common
                     copyDirectory(directoryPath + @"\" + dir.Name, dirAddress + @"\" + dir.Name);
                 }
             }
-            catch (Exception error)
+            catch (Exception)
             {
-                AddErrorLog(error.Message);
+                throw;
             }
         }
 

@@ -4,8 +4,8 @@
 Usage: python3 server.py PORT [UPDATE_FOLDER]
 - POST ...?func=setapperror appends the posted token and errorlog to setapperror.log
   in the current directory and replies "ok".
-- GET <any path>/PC_Update.zip replies a zip of the files under UPDATE_FOLDER
-  (404 when no folder is given).
+- GET <any path>/PC_Update.zip replies a zip of the files under UPDATE_FOLDER, or the file
+  itself when UPDATE_FOLDER is a file (404 when none is given).
 """
 import io
 import os
@@ -35,6 +35,9 @@ class Handler(BaseHTTPRequestHandler):
         folder = sys.argv[2] if len(sys.argv) > 2 else None
         if not urlsplit(self.path).path.endswith('/PC_Update.zip') or not folder:
             return self.reply(404, b'no package')
+        if os.path.isfile(folder):
+            with open(folder, 'rb') as package:
+                return self.reply(200, package.read(), 'application/zip')
         data = io.BytesIO()
         with zipfile.ZipFile(data, 'w', zipfile.ZIP_DEFLATED) as package:
             for root, _, files in os.walk(folder):

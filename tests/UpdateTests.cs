@@ -48,6 +48,47 @@ namespace ZALRIZA.Windows.SellTicket.Tests
         }
 
         [Fact]
+        public void StartDownloadPostsTheErrorAndStartsNoUpdaterWhenThePackageIsTruncated()
+        {
+            string package = Path.Combine(Path.GetTempPath(), "package-" + Guid.NewGuid().ToString("N") + ".zip");
+            File.WriteAllBytes(package, new byte[] { 0x50, 0x4B, 0x03, 0x04, 0x14, 0x00 });
+            using (StandInServer server = new StandInServer(package))
+            {
+                string program = RunExample(server);
+                Assert.Matches("^[0-9A-F]{32}\t.+", server.Log);
+                Assert.False(File.Exists(Path.Combine(program, "AutoUpdate.log")));
+            }
+        }
+
+        [Fact]
+        public void StartDownloadKeepsTheUnpackedFilesAndStartsNoUpdaterWhenAProgramFileCannotBeReplaced()
+        {
+            string package = Path.Combine(Path.GetTempPath(), "package-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(package);
+            File.WriteAllText(Path.Combine(package, "version.txt"), "2.0.0");
+            using (StandInServer server = new StandInServer(package))
+            {
+                // a program file that cannot be replaced, as one that is locked: immutable until the test ends
+                string locked = Path.Combine(server.Folder, "program", "version.txt");
+                Directory.CreateDirectory(Path.GetDirectoryName(locked));
+                File.WriteAllText(locked, "1.0.0");
+                using (Process chattr = Process.Start("chattr", "+i \"" + locked + "\"")) chattr.WaitForExit();
+                try
+                {
+                    string program = RunExample(server);
+                    Assert.Equal("1.0.0", File.ReadAllText(locked));
+                    Assert.Equal("2.0.0", File.ReadAllText(Path.Combine(program, "temp", "version.txt")));
+                    Assert.Matches("^[0-9A-F]{32}\t.+", server.Log);
+                    Assert.False(File.Exists(Path.Combine(program, "AutoUpdate.log")));
+                }
+                finally
+                {
+                    using (Process chattr = Process.Start("chattr", "-i \"" + locked + "\"")) chattr.WaitForExit();
+                }
+            }
+        }
+
+        [Fact]
         public void StartDownloadPostsTheErrorWhenTheServerHasNoPackage()
         {
             using (StandInServer server = new StandInServer())
