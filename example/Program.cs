@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using ZALRIZA.Windows.SellTicket.Common;
@@ -19,8 +18,6 @@ namespace ZALRIZA.Windows.SellTicket.Example
             StaticProperty.IPAdderss = ConfigurationManager.AppSettings["IPAdderss"];
             Loading.Status = "正在连接打印机";
             Loading.Show(typeof(WaitingForm), 5);
-            while (!Application.OpenForms.OfType<WaitingForm>().Any(f => f.Visible))
-                Thread.Sleep(50);
 
             Print print = new Print();
             print.OpenPrint("COM1");

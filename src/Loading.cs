@@ -70,6 +70,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
         {
             set
             {
+                WaitForWindow();
                 if (m_WaitingInterface == null || m_WaitingForm == null)
                 {
                     m_TempStatus = value;
@@ -88,6 +89,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
         {
             set
             {
+                WaitForWindow();
                 if (m_WaitingInterface == null || m_WaitingForm == null)
                     return;
                 m_WaitingForm.Invoke(new SplashSetProgressHandle((i) =>
@@ -103,6 +105,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
         {
             set
             {
+                WaitForWindow();
                 if (m_WaitingInterface == null || m_WaitingForm == null)
                     return;
                 m_WaitingForm.Invoke(new SplashSetProgressMaxHandle((i) =>
@@ -116,6 +119,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
         /// </summary>
         public static void Close()
         {
+            WaitForWindow();
             if (m_WaitingThread == null || m_WaitingForm == null) return;
             try
             {
@@ -130,6 +134,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
 
         public static void Close(Form f)
         {
+            WaitForWindow();
             if (m_WaitingThread == null || m_WaitingForm == null) return;
             try
             {
@@ -141,6 +146,15 @@ namespace ZALRIZA.Windows.SellTicket.Common
             m_WaitingThread = null;
             m_WaitingForm = null;
             f.Enabled = true;
+        }
+
+        /// <summary>
+        /// 等待启动窗体创建完成，窗体句柄创建之前不能Invoke
+        /// </summary>
+        private static void WaitForWindow()
+        {
+            while (m_WaitingThread != null && m_WaitingThread.IsAlive && (m_WaitingForm == null || !m_WaitingForm.IsHandleCreated))
+                Thread.Sleep(10);
         }
 
         private static void CreateInstance(Type FormType, int iMax)

@@ -38,11 +38,13 @@ namespace ZALRIZA.Windows.SellTicket.Tests
         {
             Loading.Status = "正在连接打印机";
             Loading.Show(typeof(WaitingForm), 10);
+            Loading.pBCurrent = 2;
             WaitingForm form = OpenWindow();
             Label label = form.Controls.OfType<Label>().Single();
             ProgressBar bar = form.Controls.OfType<ProgressBar>().Single();
             Assert.Equal("正在连接打印机", OnWindow(form, () => label.Text));
             Assert.Equal(10, OnWindow(form, () => bar.Maximum));
+            Assert.Equal(2, OnWindow(form, () => bar.Value));
 
             Loading.Status = "正在打印";
             Loading.pBMax = 4;
@@ -56,16 +58,20 @@ namespace ZALRIZA.Windows.SellTicket.Tests
         }
 
         [Fact]
-        public void CloseWithAFormEnablesItAgain()
+        public void CloseRightAfterShowClosesTheWindowAndEnablesTheForm()
         {
+            Loading.Show(typeof(WaitingForm));
+            Loading.Close();
+            Thread.Sleep(1000);
+            Assert.DoesNotContain(Application.OpenForms.OfType<WaitingForm>(), f => f.Visible);
             using (Form main = new Form())
             {
                 main.Enabled = false;
                 Loading.Show(typeof(WaitingForm), main);
-                WaitingForm form = OpenWindow();
                 Loading.Close(main);
-                WaitClosed(form);
                 Assert.True(main.Enabled);
+                Thread.Sleep(1000);
+                Assert.DoesNotContain(Application.OpenForms.OfType<WaitingForm>(), f => f.Visible);
             }
         }
     }
