@@ -101,7 +101,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
         private static void AddErrorLog(string content)
         {
             var token = FormsAuthentication.HashPasswordForStoringInConfigFile(@"YOUR_ERROR_LOG_TOKEN_SECRET", "MD5");
-            StaticProperty.HttpPost(StaticProperty.IPAdderss + "?func=setapperror", @"token=" + token + "&errorlog=" + content);
+            StaticProperty.HttpPost(StaticProperty.IPAdderss + "?func=setapperror", @"token=" + token + "&errorlog=" + System.Web.HttpUtility.UrlEncode(content));
         }
         /// <summary>
         /// 下载文件, 下载完成后执行自动升级

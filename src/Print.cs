@@ -237,7 +237,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
                 {
                     specialStr += specialChar.ToString();
                 }
-                value = value.Replace(pwd, specialStr);
+                value = value.Remove(startLen, len).Insert(startLen, specialStr);
             }
             catch (Exception)
             {
