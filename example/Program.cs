@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.Threading;
-using System.Windows.Forms;
 using ZALRIZA.Windows.SellTicket.Common;
 using ZALRIZA.Windows.SellTicket.Model;
 
