@@ -96,7 +96,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
     public class UpdateMothed
     {
         private string _fileName;  //要进行下载的文件名
-        private string _uRl;
+        private string _url;
 
         private static void AddErrorLog(string content)
         {
@@ -110,13 +110,13 @@ namespace ZALRIZA.Windows.SellTicket.Common
         {
             try
             {
-                _uRl = System.Configuration.ConfigurationManager.AppSettings["UpdateUrl"] ?? "https://updates.example/uplodefiles/winform/";
+                _url = System.Configuration.ConfigurationManager.AppSettings["UpdateUrl"] ?? "https://updates.example/uplodefiles/winform/";
                 string[] tmpsArr = new string[] { "PC_Update.zip" };
                 if (tmpsArr.Length > 0)
                 {
                     _fileName = tmpsArr[0];
                     //下载更新包
-                    DownLoad(_uRl + tmpsArr[0], Application.StartupPath + @"\temp\" + _fileName, false);
+                    DownLoad(_url + tmpsArr[0], Application.StartupPath + @"\temp\" + _fileName, false);
                 }
             }
             catch (Exception ex)
