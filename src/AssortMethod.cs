@@ -63,7 +63,6 @@ namespace ZALRIZA.Windows.SellTicket.Common
             {
                 byte[] bs = Encoding.UTF8.GetBytes(formData);
                 HttpWebRequest webRequest = WebRequest.Create(formUrl) as HttpWebRequest;
-                var encoding = Encoding.UTF8;
                 webRequest.Method = "POST";
                 webRequest.Timeout = 30000;
                 webRequest.ProtocolVersion = HttpVersion.Version10;
@@ -76,7 +75,7 @@ namespace ZALRIZA.Windows.SellTicket.Common
                 var reqStream = webRequest.GetRequestStream();
                 reqStream.Write(bs, 0, bs.Length);
                 reqStream.Close();
-                var response = webRequest.GetResponse() as HttpWebResponse;
+                var response = webRequest.GetResponse();
                 var sr = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("UTF-8"));
                 string postresult = sr.ReadToEnd();
                 sr.Close();
